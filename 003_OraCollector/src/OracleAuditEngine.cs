@@ -525,6 +525,7 @@ namespace OraCollector
 
                 Logic.LogicProcessor.ProcessEventsSync(esmRecordSet);
                 LANDETROLog.LogInfo("Processing through logic done");
+                UpdateMonitorStatistics(oracleAuditTable.Rows.Count, 0);
                 // saves the last record found, so it knows where to continue next time
                 SaveServerSettings();
             }

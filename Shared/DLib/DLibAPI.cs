@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.IO;
+using DLibCommon;
+using DLibCommon.Row;
+
+namespace DLibConnector
+{
+    /// <summary>
+    /// Access to the main database, a SQLite file under Database in the data folder.
+    /// </summary>
+    public static class DLibAPI
+    {
+        public static string MainDBasePath
+        {
+            get { return Path.Combine(new selmcrmi.GlobalConfig().DataFolder, "Database", "main.db"); }
+        }
+
+        public static DTable MainDBaseGetTable(string tableName)
+        {
+            return new DTable(MainDBasePath, tableName);
+        }
+
+        public static List<DRow> MainDBaseCreateNRows(string tableName, int count)
+        {
+            List<DRow> rows = new List<DRow>(count);
+            for (int i = 0; i < count; i++)
+            {
+                rows.Add(new DRow(tableName));
+            }
+            return rows;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace DLibCommon.Interfaces
+{
+    /// <summary>
+    /// A table of a DLib database.
+    /// </summary>
+    public interface IDTable
+    {
+        string Name { get; }
+    }
+}
