@@ -15,10 +15,16 @@ namespace Start
     public static class Program
     {
         private const string USAGE = "Usage: Program.exe collect <orders.xml>\n"
-            + "       Program.exe cache <events.txt>";
+            + "       Program.exe cache <events.txt>\n"
+            + "       Program.exe folder [rights] [sibling,sibling...]";
 
+        [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length >= 1 && args[0] == "folder")
+            {
+                return Folder(args.Length > 1 ? Int32.Parse(args[1]) : 3, args.Length > 2 ? args[2].Split(',').ToList() : new List<string>());
+            }
             if (args.Length == 2 && args[0] == "collect")
             {
                 return Collect(args[1]);
@@ -38,8 +44,7 @@ namespace Start
         private static int Collect(string ordersFile)
         {
             DLibCommon.DTable events = DLibConnector.DLibAPI.MainDBaseGetTable("events");
-            DataTable before = events.Select(0);
-            long lastRowId = before.Rows.Count == 0 ? 0 : Convert.ToInt64(before.Rows[before.Rows.Count - 1]["rowid"]);
+            long lastRowId = LastRowId("events");
 
             OraCollector.OracleCollector collector = new OraCollector.OracleCollector(ordersFile);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; collector.stopListening = true; };
@@ -109,6 +114,80 @@ namespace Start
                     .Where(c => c.ColumnName != "rowid" && !(row[c] is DBNull))
                     .Select(c => c.ColumnName + "=" + (row[c] is DateTime ? ((DateTime)row[c]).ToString("yyyy-MM-dd HH:mm:ss") : row[c]))));
             }
+        }
+    
+        /// <summary>
+        /// Puts the login user's rights in the program's framework.
+        /// </summary>
+        public static CommonUtils.UserRightsPolicy Login(int rights)
+        {
+            CommonUtils.UserRightsPolicy policy = new CommonUtils.UserRightsPolicy();
+            policy.SetRightPolicy("Reporting.ReportOperations", (selmcrmi.Authentication.Rights)rights);
+            policy.SetRightPolicy("Options.CustomEventLogs", (selmcrmi.Authentication.Rights)rights);
+            GfiAppFramework.Framework framework = new GfiAppFramework.Framework();
+            framework.SetSharedObject("loginUserRightsPolicy", policy);
+            GfiAppFramework.ServicesManager.Instance.AddService(typeof(GfiAppFramework.IFramework), framework);
+            return policy;
+        }
+
+        /// <summary>
+        /// The folder dialogs: creates a folder under a parent folder, then opens its properties
+        /// with the sibling names; prints the folder and the audit records after each OK.
+        /// </summary>
+        private static int Folder(int rights, List<string> siblings)
+        {
+            CommonUtils.UserRightsPolicy policy = Login(rights);
+            System.Windows.Forms.Application.EnableVisualStyles();
+            selmcrmi.Reporting.ReportHeader parent = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.ihtFolder) { Name = "Reports" };
+            parent.ScheduleInfo = new selmcrmi.Reporting.ScheduleInfo { RPatternType = selmcrmi.Reporting.RecurrancePatternType.rptDaily, StartTime = DateTime.Today.AddHours(6) };
+            long auditRow = LastRowId("audit");
+
+            Reporter.Dialogs.FolderConfigurator create = new Reporter.Dialogs.FolderConfigurator(parent, policy);
+            if (create.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return 1;
+            }
+            selmcrmi.Reporting.ReportHeader folder = create.CurrentFolder;
+            folder.ParentItemID = 1;
+            folder.RealScheduleInfo = folder.ScheduleInfo.IsInherited ? parent.ScheduleInfo : folder.ScheduleInfo;
+            PrintFolder(folder);
+            auditRow = PrintAudit(auditRow);
+
+            Reporter.Dialogs.FolderConfigurator properties = new Reporter.Dialogs.FolderConfigurator(siblings, folder, parent);
+            if (properties.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                PrintFolder(folder);
+                PrintAudit(auditRow);
+            }
+            return 0;
+        }
+
+        private static void PrintFolder(selmcrmi.Reporting.ReportHeader folder)
+        {
+            selmcrmi.Reporting.ScheduleInfo schedule = folder.ScheduleInfo;
+            Console.WriteLine("Folder: {0}", folder.Name);
+            Console.WriteLine("  description: {0}", folder.Description);
+            Console.WriteLine("  schedule: {0}{1} at {2:HH:mm}{3}{4}", schedule.RPatternType, schedule.IsInherited ? " (inherited)" : "", schedule.StartTime,
+                schedule.WeekDays.Count > 0 ? " on " + String.Join(",", schedule.WeekDays) : "",
+                schedule.RPatternType == selmcrmi.Reporting.RecurrancePatternType.rptMonthly ? " on day " + schedule.DayOfMonth : "");
+            Console.WriteLine("  e-mail: {0}, users [{1}], groups [{2}]", schedule.SendByEmail, String.Join(",", schedule.EmailUsers), String.Join(",", schedule.EmailGroups));
+        }
+
+        private static long LastRowId(string table)
+        {
+            DataTable rows = DLibConnector.DLibAPI.MainDBaseGetTable(table).Select(0);
+            return rows.Rows.Count == 0 ? 0 : Convert.ToInt64(rows.Rows[rows.Rows.Count - 1]["rowid"]);
+        }
+
+        /// <summary>
+        /// Prints the audit records written after the given row; returns the last row id.
+        /// </summary>
+        private static long PrintAudit(long afterRowId)
+        {
+            DataTable rows = DLibConnector.DLibAPI.MainDBaseGetTable("audit").Select(afterRowId);
+            Console.WriteLine("Audit:");
+            PrintRows(rows);
+            return rows.Rows.Count == 0 ? afterRowId : Convert.ToInt64(rows.Rows[rows.Rows.Count - 1]["rowid"]);
         }
     }
 }

@@ -26,7 +26,8 @@ namespace DLibCommon
                     new[] { "date", "DATETIME" }, new[] { "time", "DATETIME" }, new[] { "monitored machine", "TEXT" },
                     new[] { "importance", "INTEGER" }, new[] { "in work hours", "INTEGER" }
                 }
-            }
+            },
+            { "audit", new[] { new[] { "time", "DATETIME" }, new[] { "user", "TEXT" }, new[] { "operation", "INTEGER" }, new[] { "text", "TEXT" } } }
         };
 
         private static readonly object sync = new object();

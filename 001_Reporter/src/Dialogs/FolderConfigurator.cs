@@ -74,7 +74,7 @@ namespace Reporter.Dialogs
             // Null disables the duplicate-name check.
             ReportNames = null;
             ParentFolder = parentFolder;
-            CurrentFolder = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.Folder);
+            CurrentFolder = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.ihtFolder);
 
             UserRights = userRights;
 
@@ -111,6 +111,10 @@ namespace Reporter.Dialogs
             InitializeComponent();
             this.Text = Properties.Resources.FolderProperties;
             this.propertyPageHeader.Title = Properties.Resources.EDIT_TITLE_FOLDER;
+
+            // The login user's rights, as the framework holds them.
+            GfiAppFramework.IFramework framework = GfiAppFramework.ServicesManager.Instance.GetService(typeof(GfiAppFramework.IFramework)) as GfiAppFramework.IFramework;
+            UserRights = framework != null ? framework.GetSharedObject("loginUserRightsPolicy") as CommonUtils.UserRightsPolicy : null;
 
             ReportNames = reportNames;
             CurrentFolder = currentFolder;
@@ -365,8 +369,8 @@ namespace Reporter.Dialogs
         private bool CanUpdateReports()
         {
             // Both low bits of the policy value must be set. For example, 3 or 7 allows editing,
-            // while 1 or 2 does not.
-            if (((int)UserRights.GetRightPolicy("Reporting.ReportOperations") & 3) != 3)
+            // while 1 or 2 does not. Without a policy the dialog stays editable.
+            if (UserRights != null && ((int)UserRights.GetRightPolicy("Reporting.ReportOperations") & 3) != 3)
                 return false;
 
             return true;

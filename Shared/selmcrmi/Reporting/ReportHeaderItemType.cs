@@ -1,0 +1,8 @@
+namespace selmcrmi.FilteringConfig
+{
+    public enum ReportHeaderItemType
+    {
+        ihtFolder,
+        ihtReport
+    }
+}
