@@ -16,11 +16,16 @@ namespace Start
     {
         private const string USAGE = "Usage: Program.exe collect <orders.xml>\n"
             + "       Program.exe cache <events.txt>\n"
-            + "       Program.exe folder [rights] [sibling,sibling...]";
+            + "       Program.exe folder [rights] [sibling,sibling...]\n"
+            + "       Program.exe report [rights] [--filter <name> <field op value;...> <column[=display][,-hidden column]...>]";
 
         [STAThread]
         public static int Main(string[] args)
         {
+            if (args.Length >= 1 && args[0] == "report")
+            {
+                return Report(args.Length > 1 ? Int32.Parse(args[1]) : 3, args.Length == 6 && args[2] == "--filter" ? args.Skip(3).ToArray() : null);
+            }
             if (args.Length >= 1 && args[0] == "folder")
             {
                 return Folder(args.Length > 1 ? Int32.Parse(args[1]) : 3, args.Length > 2 ? args[2].Split(',').ToList() : new List<string>());
@@ -188,6 +193,94 @@ namespace Start
             Console.WriteLine("Audit:");
             PrintRows(rows);
             return rows.Rows.Count == 0 ? afterRowId : Convert.ToInt64(rows.Rows[rows.Rows.Count - 1]["rowid"]);
+        }
+    
+        /// <summary>
+        /// The report dialogs: creates a report under the folder "Reports" (built first from the
+        /// filter and view given, if any), then opens its properties; prints the report and the
+        /// audit records after each OK.
+        /// </summary>
+        private static int Report(int rights, string[] filterArgs)
+        {
+            Login(rights);
+            System.Windows.Forms.Application.EnableVisualStyles();
+            selmcrmi.Reporting.ReportHeader parent = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.ihtFolder) { Name = "Reports" };
+            long auditRow = LastRowId("audit");
+
+            Reporter.Dialogs.ReportConfigurator create = new Reporter.Dialogs.ReportConfigurator(parent);
+            if (filterArgs != null)
+            {
+                create.InitReport(Filter(filterArgs[0], filterArgs[1]), View(filterArgs[2]));
+            }
+            if (create.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                return 1;
+            }
+            selmcrmi.Reporting.ReportHeader report = create.CurrentReport;
+            report.ParentItemID = 1;
+            report.RealScheduleInfo = report.ScheduleInfo;
+            PrintReport(report);
+            auditRow = PrintAudit(auditRow);
+
+            Reporter.Dialogs.ReportConfigurator properties = new Reporter.Dialogs.ReportConfigurator(report, parent);
+            if (properties.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            {
+                PrintReport(report);
+                PrintAudit(auditRow);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// A filter from lines "field op value" split by ';' (op: =, &lt;&gt;, &lt;, &gt;, contains).
+        /// </summary>
+        public static selmcrmi.FilteringConfig.Filtering.Filter Filter(string name, string lines)
+        {
+            selmcrmi.FilteringConfig.Filtering.Filter filter = new selmcrmi.FilteringConfig.Filtering.Filter { Name = name };
+            foreach (string line in lines.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(line, @"^\s*(.*?)\s*(<>|=|<|>|\bcontains\b)\s*(.*?)\s*$");
+                filter.Lines.Add(new selmcrmi.FilteringConfig.Filtering.FilterLine { Field = m.Groups[1].Value, Operator = m.Groups[2].Value, Value = m.Groups[3].Value });
+            }
+            return filter;
+        }
+
+        /// <summary>
+        /// A view's columns from "name[=display]" split by ','; a leading '-' hides the column.
+        /// </summary>
+        public static selmcrmi.FilteringConfig.ColumnsMap View(string columns)
+        {
+            selmcrmi.FilteringConfig.ColumnsMap map = new selmcrmi.FilteringConfig.ColumnsMap();
+            foreach (string column in columns.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = column.TrimStart('-').Split('=');
+                map.Columns.Add(new selmcrmi.FilteringConfig.ColumnsMap.Column { Name = parts[0], DisplayName = parts.Length > 1 ? parts[1] : parts[0], Visible = !column.StartsWith("-") });
+            }
+            return map;
+        }
+
+        private static void PrintReport(selmcrmi.Reporting.ReportHeader report)
+        {
+            Console.WriteLine("Report: {0}", report.Name);
+            Console.WriteLine("  description: {0}", report.Description);
+            Console.WriteLine("  conditions: {0}", String.Join("; ", report.Restrictions));
+            Console.WriteLine("  sort: {0} {1}", report.SortColumn, report.IsSortAscending ? "ascending" : "descending");
+            foreach (selmcrmi.Reporting.ReportColumn column in report.Columns)
+            {
+                Console.WriteLine("  column: {0} = {1}{2}{3}", column.Name, column.GetDefinitions(), column.IsVisible ? "" : " (hidden)", column.IsGroup ? " (group)" : "");
+            }
+            Console.WriteLine("  template: {0}", report.TemplatePath ?? "(default)");
+            Console.WriteLine("  target: {0}", report.TargetPath ?? "(default)");
+            selmcrmi.Reporting.ReportChart chart = report.ChartInfo;
+            Console.WriteLine("  chart: {0}", chart == null ? "none" : String.Format("{0} {1}, axis {2}, function {3}, table {4}{5}",
+                chart.Position, chart.GraphicType, chart.XAxis.Name, chart.PitFunction, chart.TableLayout, chart.IsTop10 ? ", top 10" : ""));
+            selmcrmi.Reporting.ScheduleInfo schedule = report.ScheduleInfo;
+            Console.WriteLine("  schedule: {0}{1} at {2:HH:mm}, e-mail {3}, users [{4}], groups [{5}]", schedule.RPatternType, schedule.IsInherited ? " (inherited)" : "",
+                schedule.StartTime, schedule.SendByEmail, String.Join(",", schedule.EmailUsers), String.Join(",", schedule.EmailGroups));
+            selmcrmi.Reporting.ReportGenerate range = report.GenerateInfo;
+            Console.WriteLine("  date range: {0}{1}", range.PatternType, range.PatternType == selmcrmi.Reporting.DateRangePatternType.drptLastDays ? " " + range.LastDays
+                : range.PatternType == selmcrmi.Reporting.DateRangePatternType.drptCustom ? String.Format(" {0:yyyy-MM-dd} - {1:yyyy-MM-dd}", range.DateFrom, range.DateTo) : "");
+            Console.WriteLine("  split: {0} ({1} per split, {2} per page), limit: {3} ({4})", report.IsSplitted, report.MaxRecordsPerSplit, report.MaxRecordsPerPage, report.IsLimited, report.MaxRecordsPerReport);
         }
     }
 }

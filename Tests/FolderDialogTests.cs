@@ -10,8 +10,21 @@ using Xunit;
 
 namespace Tests
 {
-    public class FolderDialogTests
+    public class FolderDialogTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            CloseDialogs();
+        }
+
+        public static void CloseDialogs()
+        {
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+            {
+                form.Dispose();
+            }
+        }
+
         private readonly ReportHeader parent = new ReportHeader(ReportHeaderItemType.ihtFolder) { Name = "Reports" };
 
         public static List<string> AuditTexts()

@@ -5,6 +5,14 @@ using DLibCommon.Row;
 
 namespace DLibConnector
 {
+    public static class DBaseConnections
+    {
+        /// <summary>
+        /// The connection the console works on.
+        /// </summary>
+        public static int ActiveConnId = 0;
+    }
+
     /// <summary>
     /// Access to the main database, a SQLite file under Database in the data folder.
     /// </summary>
@@ -13,6 +21,14 @@ namespace DLibConnector
         public static string MainDBasePath
         {
             get { return Path.Combine(new selmcrmi.GlobalConfig().DataFolder, "Database", "main.db"); }
+        }
+
+        /// <summary>
+        /// The database of the connection; the main database is the only one.
+        /// </summary>
+        public static DBase GetActiveDB(int connectionId)
+        {
+            return new DBase(MainDBasePath);
         }
 
         public static DTable MainDBaseGetTable(string tableName)

@@ -42,16 +42,27 @@ namespace DLibCommon
         public string Name { get; private set; }
 
         /// <summary>
-        /// The table's columns in order (fixed columns first).
+        /// The table's columns in order, fixed columns first.
         /// </summary>
-        public List<string> ColumnNames()
+        public TableInfo Info
         {
-            lock (sync)
+            get
             {
-                using (SqliteConnection conn = Open())
+                TableInfo info = new TableInfo();
+                lock (sync)
                 {
-                    return ReadColumnNames(conn);
+                    using (SqliteConnection conn = Open())
+                    {
+                        string[][] fixedColumns;
+                        FixedColumns.TryGetValue(Name, out fixedColumns);
+                        info.Columns.AddRange(ReadColumnNames(conn).Select(n => new ColumnInfo
+                        {
+                            Name = n,
+                            IsFlat = fixedColumns == null || !fixedColumns.Any(c => c[0] == n)
+                        }));
+                    }
                 }
+                return info;
             }
         }
 

@@ -7,6 +7,7 @@ using CommonUtils;
 using selmcrmi.Reporting;
 using CommonUtils.PropertyPage;
 using selmcrmi.FilteringConfig;
+using GFILog = LANDETROLog;
 
 
 namespace Reporter.Dialogs
@@ -532,7 +533,7 @@ namespace Reporter.Dialogs
         {
             CurrentReport.Name = edName.Text;
             CurrentReport.Description = edDescription.Text;
-            var colSort = CurrentReport.Columns.Find(c => c.Name == cbBoxSortColumn.Text);
+            var colSort = columnsList.Find(c => c.Name == cbBoxSortColumn.Text);
             CurrentReport.SortColumn = colSort != null ? colSort.Name : string.Empty;
             CurrentReport.IsSortAscending = chkSortOrder.Checked;
             CurrentReport.Restrictions = queryRestrictionsEditor1.ConditionsList;

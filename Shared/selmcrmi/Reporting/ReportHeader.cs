@@ -49,6 +49,25 @@ namespace selmcrmi.Reporting
         /// The schedule in force (the parent's where it is inherited); null where none is stored.
         /// </summary>
         public ScheduleInfo RealScheduleInfo;
+        public List<Filtering.FilterLine> Restrictions = new List<Filtering.FilterLine>();
+        public List<ReportColumn> Columns = new List<ReportColumn>();
+        public string SortColumn;
+        public bool IsSortAscending = true;
+        /// <summary>
+        /// The layout file; null for the default layout.
+        /// </summary>
+        public string TemplatePath;
+        /// <summary>
+        /// The folder generated reports go to; null for the default folder.
+        /// </summary>
+        public string TargetPath;
+        public ReportChart ChartInfo;
+        public ReportGenerate GenerateInfo;
+        public bool IsSplitted;
+        public bool IsLimited;
+        public int MaxRecordsPerPage;
+        public int MaxRecordsPerSplit;
+        public int MaxRecordsPerReport;
 
         public ReportHeader(ReportHeaderItemType itemType)
         {
