@@ -49,7 +49,7 @@ namespace Start
         private static int Collect(string ordersFile)
         {
             DLibCommon.DTable events = DLibConnector.DLibAPI.MainDBaseGetTable("events");
-            long lastRowId = LastRowId("events");
+            long lastRowId = events.LastRowId();
 
             OraCollector.OracleCollector collector = new OraCollector.OracleCollector(ordersFile);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; collector.stopListening = true; };
@@ -145,7 +145,7 @@ namespace Start
             System.Windows.Forms.Application.EnableVisualStyles();
             selmcrmi.Reporting.ReportHeader parent = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.ihtFolder) { Name = "Reports" };
             parent.ScheduleInfo = new selmcrmi.Reporting.ScheduleInfo { RPatternType = selmcrmi.Reporting.RecurrancePatternType.rptDaily, StartTime = DateTime.Today.AddHours(6) };
-            long auditRow = LastRowId("audit");
+            long auditRow = DLibConnector.DLibAPI.MainDBaseGetTable("audit").LastRowId();
 
             Reporter.Dialogs.FolderConfigurator create = new Reporter.Dialogs.FolderConfigurator(parent, policy);
             if (create.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -178,12 +178,6 @@ namespace Start
             Console.WriteLine("  e-mail: {0}, users [{1}], groups [{2}]", schedule.SendByEmail, String.Join(",", schedule.EmailUsers), String.Join(",", schedule.EmailGroups));
         }
 
-        private static long LastRowId(string table)
-        {
-            DataTable rows = DLibConnector.DLibAPI.MainDBaseGetTable(table).Select(0);
-            return rows.Rows.Count == 0 ? 0 : Convert.ToInt64(rows.Rows[rows.Rows.Count - 1]["rowid"]);
-        }
-
         /// <summary>
         /// Prints the audit records written after the given row; returns the last row id.
         /// </summary>
@@ -205,7 +199,7 @@ namespace Start
             Login(rights);
             System.Windows.Forms.Application.EnableVisualStyles();
             selmcrmi.Reporting.ReportHeader parent = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.ihtFolder) { Name = "Reports" };
-            long auditRow = LastRowId("audit");
+            long auditRow = DLibConnector.DLibAPI.MainDBaseGetTable("audit").LastRowId();
 
             Reporter.Dialogs.ReportConfigurator create = new Reporter.Dialogs.ReportConfigurator(parent);
             if (filterArgs != null)

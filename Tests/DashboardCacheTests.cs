@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using EvtMgrs;
 using Xunit;
+using static Tests.DashboardCacheTests;
 
 namespace Tests
 {
@@ -46,7 +47,7 @@ namespace Tests
 
     public class DashboardCacheTests : IClassFixture<DashboardCacheFixture>
     {
-        private static readonly string[] Tables = { "cache_critical_events", "cache_logons", "cache_netfiltering", "cache_services", "cache_nsm" };
+        public static readonly string[] Tables = { "cache_critical_events", "cache_logons", "cache_netfiltering", "cache_services", "cache_nsm" };
 
         public static string CacheFile(string table, string suffix = "")
         {
@@ -115,18 +116,6 @@ namespace Tests
     /// </summary>
     public class DashboardCacheMaintenanceTests
     {
-        private static readonly string[] Tables = { "cache_critical_events", "cache_logons", "cache_netfiltering", "cache_services", "cache_nsm" };
-
-        private static string CacheFile(string table, string suffix = "")
-        {
-            return DashboardCacheTests.CacheFile(table, suffix);
-        }
-
-        private static DataTable Rows(string table)
-        {
-            return DashboardCacheTests.Rows(table);
-        }
-
         [Fact]
         public void RowsOlderThanSevenDaysArePurgedOnTheFirstPass()
         {

@@ -125,6 +125,22 @@ namespace DLibCommon
             }
         }
 
+        /// <summary>
+        /// The id of the last stored row; 0 for an empty table.
+        /// </summary>
+        public long LastRowId()
+        {
+            lock (sync)
+            {
+                using (SqliteConnection conn = Open())
+                using (SqliteCommand cmd = conn.CreateCommand())
+                {
+                    cmd.CommandText = "SELECT IFNULL(MAX(rowid), 0) FROM " + Quote(Name);
+                    return Convert.ToInt64(cmd.ExecuteScalar());
+                }
+            }
+        }
+
         private SqliteConnection Open()
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));

@@ -6,17 +6,16 @@ namespace selmcrmi.Performance
 {
     /// <summary>
     /// Slows background work down so it leaves the machine room: each call sleeps the number of
-    /// milliseconds set by "PerformanceDelay" (0, the default, does not sleep).
+    /// milliseconds set by "PerformanceDelay", read once (0, the default, does not sleep).
     /// </summary>
     public static class PerformanceAdjust
     {
-        private static int DelayMilliseconds
+        private static readonly int DelayMilliseconds = ReadDelay();
+
+        private static int ReadDelay()
         {
-            get
-            {
-                int delay;
-                return Int32.TryParse(ConfigurationManager.AppSettings["PerformanceDelay"], out delay) ? delay : 0;
-            }
+            int delay;
+            return Int32.TryParse(ConfigurationManager.AppSettings["PerformanceDelay"], out delay) ? delay : 0;
         }
 
         public static void DelayByFactor(int factor)
