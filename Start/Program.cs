@@ -17,14 +17,16 @@ namespace Start
         private const string USAGE = "Usage: Program.exe collect <orders.xml>\n"
             + "       Program.exe cache <events.txt>\n"
             + "       Program.exe folder [rights] [sibling,sibling...]\n"
-            + "       Program.exe report [rights] [--filter <name> <field op value;...> <column[=display][,-hidden column]...>]";
+            + "       Program.exe report [rights] [sibling,sibling...] [--filter <name> <field op value;...> <column[=display][,-hidden column]...>]";
 
         [STAThread]
         public static int Main(string[] args)
         {
             if (args.Length >= 1 && args[0] == "report")
             {
-                return Report(args.Length > 1 ? Int32.Parse(args[1]) : 3, args.Length == 6 && args[2] == "--filter" ? args.Skip(3).ToArray() : null);
+                int filterAt = args.Length > 2 && args[2] != "--filter" ? 3 : 2;
+                return Report(args.Length > 1 ? Int32.Parse(args[1]) : 3, filterAt == 3 ? args[2].Split(',').ToList() : null,
+                    args.Length == filterAt + 4 && args[filterAt] == "--filter" ? args.Skip(filterAt + 1).ToArray() : null);
             }
             if (args.Length >= 1 && args[0] == "folder")
             {
@@ -191,17 +193,18 @@ namespace Start
     
         /// <summary>
         /// The report dialogs: creates a report under the folder "Reports" (built first from the
-        /// filter and view given, if any), then opens its properties; prints the report and the
-        /// audit records after each OK.
+        /// filter and view given, if any; with the sibling report names, if any), then opens its
+        /// properties; prints the report and the audit records after each OK.
         /// </summary>
-        private static int Report(int rights, string[] filterArgs)
+        private static int Report(int rights, List<string> siblings, string[] filterArgs)
         {
             Login(rights);
             System.Windows.Forms.Application.EnableVisualStyles();
             selmcrmi.Reporting.ReportHeader parent = new selmcrmi.Reporting.ReportHeader(selmcrmi.FilteringConfig.ReportHeaderItemType.ihtFolder) { Name = "Reports" };
             long auditRow = DLibConnector.DLibAPI.MainDBaseGetTable("audit").LastRowId();
 
-            Reporter.Dialogs.ReportConfigurator create = new Reporter.Dialogs.ReportConfigurator(parent);
+            Reporter.Dialogs.ReportConfigurator create = siblings == null
+                ? new Reporter.Dialogs.ReportConfigurator(parent) : new Reporter.Dialogs.ReportConfigurator(siblings, parent);
             if (filterArgs != null)
             {
                 create.InitReport(Filter(filterArgs[0], filterArgs[1]), View(filterArgs[2]));

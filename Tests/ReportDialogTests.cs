@@ -20,10 +20,10 @@ namespace Tests
 
         private readonly ReportHeader parent = new ReportHeader(ReportHeaderItemType.ihtFolder) { Name = "Reports" };
 
-        private ReportConfigurator CreateDialog(int rights = 3)
+        private ReportConfigurator CreateDialog(int rights = 3, List<string> siblings = null)
         {
             Start.Program.Login(rights);
-            ReportConfigurator dialog = new ReportConfigurator(parent);
+            ReportConfigurator dialog = siblings == null ? new ReportConfigurator(parent) : new ReportConfigurator(siblings, parent);
             dialog.Show();
             return dialog;
         }
@@ -240,19 +240,23 @@ namespace Tests
         }
 
         [Fact]
-        public void AnEmptyNameOrNoConditionIsRefused()
+        public void AnEmptyOrSiblingNameOrNoConditionIsRefused()
         {
-            ReportConfigurator dialog = CreateDialog();
+            ReportConfigurator dialog = CreateDialog(siblings: new List<string> { "Daily", "Weekly" });
             int audits = FolderDialogTests.AuditTexts().Count;
             AddExisting(dialog, "date");
 
             Assert.Equal(new[] { "Please select filter name." }, Dialogs.Click(dialog, "OK"));
-            Dialogs.Control<TextBox>(dialog, "edName").Text = "All events";
-            Assert.Equal(new[] { "No conditions have been defined, the report will run on all events. Do you want to continue?" },
-                Dialogs.Click(dialog, "OK", "No"));
+            Dialogs.Control<TextBox>(dialog, "edName").Text = "Weekly";
+            Assert.Equal(new[] { "Names must be Unique." }, Dialogs.Click(dialog, "OK"));
+            Dialogs.Control<TextBox>(dialog, "edName").Text = "Monthly";
+            string noCondition = "No conditions have been defined, the report will run on all events. Do you want to continue?";
+            Assert.Equal(new[] { noCondition }, Dialogs.Click(dialog, "OK", "No"));
 
             Assert.Equal(audits, FolderDialogTests.AuditTexts().Count);
             Assert.True(dialog.Visible);
+            Assert.Equal(new[] { noCondition }, Dialogs.Click(dialog, "OK", "Yes"));
+            Assert.Equal("Reporting - Created Report: Monthly", FolderDialogTests.AuditTexts().Last());
         }
 
         [Fact]
