@@ -100,6 +100,23 @@ namespace Tests
         }
 
         [Fact]
+        public void AnInheritedScheduleTurnedOffStaysOffWhenTheFolderIsReopened()
+        {
+            ReportHeader folder = new ReportHeader(ReportHeaderItemType.ihtFolder) { Name = "Audit", ParentItemID = 1 };
+            folder.ScheduleInfo = new ScheduleInfo { RPatternType = RecurrancePatternType.rptDaily, IsInherited = true };
+            FolderConfigurator dialog = new FolderConfigurator(new List<string>(), folder, parent);
+            dialog.Show();
+            Dialogs.Control<CheckBox>(dialog, "chkIsInherited").Checked = false;
+            Dialogs.Control<CheckBox>(dialog, "chkUseSchedule").Checked = false;
+            Assert.Empty(Dialogs.Click(dialog, "OK"));
+
+            dialog = new FolderConfigurator(new List<string>(), folder, parent);
+            dialog.Show();
+            Assert.False(Dialogs.Control<CheckBox>(dialog, "chkIsInherited").Checked);
+            Assert.False(Dialogs.Control<CheckBox>(dialog, "chkUseSchedule").Checked);
+        }
+
+        [Fact]
         public void AnEmptyOrSiblingNameIsRefused()
         {
             ReportHeader folder = new ReportHeader(ReportHeaderItemType.ihtFolder) { Name = "Audit" };

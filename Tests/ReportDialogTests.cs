@@ -186,6 +186,37 @@ namespace Tests
         }
 
         [Fact]
+        public void AChartAxisThatIsNoLongerAColumnIsRefusedWhileChartsAreUsed()
+        {
+            ReportConfigurator dialog = CreateDialog();
+            Dialogs.Control<TextBox>(dialog, "edName").Text = "Chart";
+            AddCondition(dialog, "event id", "4625");
+            AddExisting(dialog, "date", "time", "monitored machine");
+            CheckBox useCharts = Dialogs.Control<CheckBox>(dialog, "chkUseCharts");
+            Dialogs.Show(useCharts);
+            useCharts.Checked = true;
+            ComboBox axis = Dialogs.Control<ComboBox>(dialog, "cbXColumns");
+            Assert.Equal("date", axis.Text);
+            Select(dialog, 0);
+            Dialogs.Click(dialog, "btnRemoveColumn", "Yes");
+
+            Assert.Empty(Dialogs.Click(dialog, "OK"));
+            Assert.True(dialog.Visible);
+            Assert.Equal("tabPageChart", Dialogs.Control<TabControl>(dialog, "tabProperties").SelectedTab.Name);
+            Assert.Equal("time", axis.Text);
+
+            // Without charts a list chart's axis is not needed.
+            Dialogs.Control<ComboBox>(dialog, "cbChartType").SelectedItem = "List";
+            useCharts.Checked = false;
+            Select(dialog, 0);
+            Dialogs.Click(dialog, "btnRemoveColumn", "Yes");
+            Assert.Empty(Dialogs.Click(dialog, "OK"));
+            Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            Assert.Null(dialog.CurrentReport.ChartInfo);
+            Assert.Equal("Reporting - Created Report: Chart", FolderDialogTests.AuditTexts().Last());
+        }
+
+        [Fact]
         public void EditingReportPropertiesShowsTheReportAndAuditsTheEdit()
         {
             ReportHeader report = new ReportHeader(ReportHeaderItemType.ihtReport) { Name = "Logons", ParentItemID = 1 };
@@ -193,6 +224,7 @@ namespace Tests
             report.Columns.Add(new ReportColumn("date", "Day", NameMapPingType.ntpFixed, true));
             report.Columns.Add(new ReportColumn("monitored machine", "Computer", NameMapPingType.ntpFixed, true));
             report.SortColumn = "Computer";
+            report.ScheduleInfo = new ScheduleInfo { RPatternType = RecurrancePatternType.rptDaily, IsInherited = true };
             Start.Program.Login(3);
             ReportConfigurator dialog = new ReportConfigurator(report, parent);
             dialog.Show();
@@ -200,10 +232,13 @@ namespace Tests
             Assert.Equal("Computer", Dialogs.Control<ComboBox>(dialog, "cbBoxSortColumn").Text);
             Assert.Equal(new[] { "Day", "Computer" }, ListedColumns(dialog));
             Dialogs.Control<RichTextBox>(dialog, "edDescription").Text = "Who logged on";
+            Dialogs.Control<CheckBox>(dialog, "chkIsInherited").Checked = false;
+            Dialogs.Control<CheckBox>(dialog, "chkUseSchedule").Checked = false;
             Assert.Empty(Dialogs.Click(dialog, "OK"));
 
             Assert.Equal("Who logged on", report.Description);
             Assert.Equal("Computer", report.SortColumn);
+            Assert.False(report.ScheduleInfo.IsInherited);
             Assert.Equal("Reporting - Edit Report Properties: Logons", FolderDialogTests.AuditTexts().Last());
         }
 

@@ -234,9 +234,10 @@ namespace Reporter.Dialogs
             }
             else
             {
-                // Only the pattern type is cleared. The other schedule fields keep their previous
-                // values.
+                // The pattern type and the inheritance, which keeps the schedule on, are cleared.
+                // The other schedule fields keep their previous values.
                 CurrentFolder.ScheduleInfo.RPatternType = 0;
+                CurrentFolder.ScheduleInfo.IsInherited = chkIsInherited.Checked;
             }
         }
         #region WindowsControlsEvent
@@ -245,8 +246,9 @@ namespace Reporter.Dialogs
         {
             this.ActiveControl = this.edName;
             // This aligns the schedule controls' enabled state with the checkbox once the form is
-            // shown.
+            // shown. That is no edit, so the dirty flag is cleared again.
             this.chkUseSchedule_CheckedChanged(null, null);
+            this.HasChanged = false;
         }
 
         private void chkUseSchedule_CheckedChanged(object sender, EventArgs e)

@@ -634,7 +634,7 @@ namespace Reporter.Dialogs {
             // 
             // openFileDialogTemplate
             // 
-            this.openFileDialogTemplate.DefaultExt = "*.html";
+            this.openFileDialogTemplate.DefaultExt = "html";
             resources.ApplyResources(this.openFileDialogTemplate, "openFileDialogTemplate");
             // 
             // tabPageOptions

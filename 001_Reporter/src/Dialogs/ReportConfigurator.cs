@@ -312,6 +312,9 @@ namespace Reporter.Dialogs
             // layout state with the chart type that was loaded. InitChartTab sets the type while
             // the handler may be detached or may run before the position is set.
             cbChartType_SelectedIndexChanged(pitFunctionCombo, EventArgs.Empty);
+
+            // Filling the controls fires their change handlers, so the flag is reset afterwards.
+            HasChanged = false;
         }
 
         #region LoadColumnsView
@@ -460,24 +463,24 @@ namespace Reporter.Dialogs
                 return false;
             }
             
-            if (chkUseSchedule.Checked) {
-                return emailUsersAndGroups.IsUIValid();
+            if (chkUseSchedule.Checked && !emailUsersAndGroups.IsUIValid()) {
+                return false;
             }            
-            // This looks up the sort column in CurrentReport.Columns, the saved set, and not in
-            // columnsList. A column added in this session is not checked. Sorting on a column with
-            // display values only shows a warning.
-            var colSort = CurrentReport.Columns.Find(c => c.Name == cbBoxSortColumn.Text);
+            // Sorting on a column with display values only shows a warning.
+            var colSort = columnsList.Find(c => c.Name == cbBoxSortColumn.Text);
             if ((colSort != null) && FilteringConfig.DisplayValues.ContainsKey(colSort.Definitions[0].Name))
             {
                 MsgBox.Show(this, Properties.Resources.UnsortedColumns,
                             MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
-            // For a list chart, First throws if no column matches cbXColumns.Text. The exception
-            // escapes IsUIValid, because this method has no try/catch.
-            if (cbChartType.SelectedItem.ToString() == EnumExtension.GetDisplayValue(ChartType.ctyList))
+            // A chart's axis must be one of the report's columns, as CollectData takes it from
+            // there. Showing the chart tab offers the current columns again.
+            if (chkUseCharts.Checked && columnsList.FirstOrDefault(c => c.Name == cbXColumns.Text) == null)
             {
-                var colYAxis = columnsList.First(c => c.Name == cbXColumns.Text);
+                tabProperties.SelectedTab = tabPageChart;
+                cbXColumns.Focus();
+                return false;
             }
 
             return true;
@@ -554,8 +557,7 @@ namespace Reporter.Dialogs
             {
                 ChartPosition position = ChartHelper.GetChartPositionFromName(cbChartPosition.SelectedItem.ToString());
                 ChartType type = ChartHelper.GetChartTypeFromName(cbChartType.SelectedItem.ToString());
-                // First throws if no column matches the chart axis. SaveData catches the exception
-                // and logs it, and the remaining fields are then not collected.
+                // IsUIValid has made sure that a column matches the chart axis.
                 var xColumn = columnsList.First(c => c.Name == cbXColumns.Text);
                 CurrentReport.ChartInfo = new ReportChart(position, type, xColumn) { TableLayout = cbShowTable.Text,
                                                                      IsTop10 = chkTop10.Checked, 
@@ -573,9 +575,10 @@ namespace Reporter.Dialogs
                 CurrentReport.ScheduleInfo.EmailGroups = emailUsersAndGroups.GroupIds;
             }
             else {
-                // Turning the schedule off only resets the pattern type. The other schedule fields
-                // and the recipients are kept.
+                // Turning the schedule off resets the pattern type and the inheritance, which
+                // keeps the schedule on. The other schedule fields and the recipients are kept.
                 CurrentReport.ScheduleInfo.RPatternType = RecurrancePatternType.rptNone;
+                CurrentReport.ScheduleInfo.IsInherited = chkIsInherited.Checked;
             }
             CurrentReport.GenerateInfo = dateRangeEditor1.GetReportGenerate();
             CurrentReport.IsSplitted = chkSplitReport.Checked;
@@ -720,6 +723,8 @@ namespace Reporter.Dialogs
                 UpdateUi();
                 chkUseCharts_CheckedChanged(null, null);
                 chkUseSchedule_CheckedChanged(null, null);
+                // The calls above only align the controls; they are no edit.
+                HasChanged = false;
             }
             catch (Exception ex) {
                 GFILog.LogException(ex);
