@@ -77,7 +77,8 @@ namespace Tests
         {
             DataTable rows = Rows("cache_critical_events");
             Assert.Equal(new object[] { "DC01", "DC01", "dc01", "192.168.1.20" }, Column("cache_critical_events", "COMPUTER_NAME"));
-            Assert.Equal("Servers", rows.Rows[1]["COMPUTER_GROUP"]);
+            // The first lookup, which refreshes the cached groups, finds the group as well.
+            Assert.Equal(new object[] { "Servers", "Servers" }, Column("cache_critical_events", "COMPUTER_GROUP").Take(2));
             Assert.Equal(DashboardCacheFixture.Time.Date.AddHours(12), rows.Rows[0]["EVENT_DATE"]);
             Assert.Equal(new DateTime(1980, 1, 1, 17, 42, 9), rows.Rows[0]["EVENT_TIME"]);
             Assert.Equal(3L, rows.Rows[0]["PC_ALERT_LEVEL"]);
@@ -165,6 +166,39 @@ namespace Tests
             AppDomain.Unload(domain);
 
             Assert.All(Tables, table => Assert.Equal(0, Rows(table).Rows.Count));
+        }
+
+        private class GroupLookup : GraphicsCacheMgr
+        {
+            public string Group(string computer)
+            {
+                return GetComputerGroupForComputer(computer);
+            }
+
+            public static void Expire()
+            {
+                lastCRMICheck = DateTime.MinValue;
+            }
+        }
+
+        [Fact]
+        public void TheGroupsLookedUpAfterAMinuteAreKept()
+        {
+            string computers = TestData.Folder("Data", "Computers.xml");
+            string saved = File.ReadAllText(computers);
+            try
+            {
+                GroupLookup lookup = new GroupLookup();
+                Assert.Equal("Servers", lookup.Group("DC01"));
+                File.WriteAllText(computers, saved.Replace("name=\"DC01\" group=\"1\"", "name=\"DC01\" group=\"2\""));
+                GroupLookup.Expire();
+                Assert.Equal("Workstations", lookup.Group("DC01"));
+                Assert.Equal("Workstations", lookup.Group("dc01"));
+            }
+            finally
+            {
+                File.WriteAllText(computers, saved);
+            }
         }
 
         private static void AddEventsOfEveryKind()

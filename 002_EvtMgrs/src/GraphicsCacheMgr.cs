@@ -481,10 +481,9 @@ namespace EvtMgrs
    
             try
             {
-                // Once the 60-second window has passed, every cached name is looked up again. The
-                // requested name gets a result only if it is already a key. An empty lookup keeps
-                // the old cached group for it. A name not yet cached returns an empty string on
-                // this call.
+                // Once the 60-second window has passed, every cached name is looked up again and
+                // a found group replaces the cached one. An empty lookup keeps the old cached
+                // group. A name not yet cached is then looked up as below.
                 if ((DateTime.Now - lastCRMICheck).TotalSeconds > CRMI_CACHE_REFRESH_INTERVAL)
                 {
                     // cache expired - refresh
@@ -496,9 +495,12 @@ namespace EvtMgrs
                     // another thread's write could break the foreach.
                     lock (cacheComputerGroupInfo)
                     {
-                        foreach (string computer in cacheComputerGroupInfo.Keys)
+                        // The keys are copied, as storing a group changes the table.
+                        foreach (string computer in new ArrayList(cacheComputerGroupInfo.Keys))
                         {
                             group = GetComputerInfoFromCRMI(computer);
+                            if (!string.IsNullOrEmpty(group))
+                                cacheComputerGroupInfo[computer] = group;
                             if (computer == _computer.ToUpperInvariant())
                             {
                                 computerGroup = group;
@@ -508,7 +510,7 @@ namespace EvtMgrs
                         }
                     }
                 }
-                else
+                if (string.IsNullOrEmpty(computerGroup))
                 {
                     // just get from cache
                     if (cacheComputerGroupInfo.ContainsKey(_computer.ToUpperInvariant()))
@@ -1333,7 +1335,8 @@ namespace EvtMgrs
 
         /// <summary>
         /// No cache object is registered for NSM. The connection only decides whether the purge
-        /// thread starts, and there is no null entry or log message when it is null.
+        /// thread starts, which opens its own, so it is closed here. There is no null entry or
+        /// log message when it is null.
         /// </summary>
         private void StartMaintainNSMEvents(SqlCeConnection nsmConnection)
         {
@@ -1343,6 +1346,7 @@ namespace EvtMgrs
                 this.maintainNSMDashboardCache.Name = "Maintain Dashboard NSM Cache";
                 this.maintainNSMDashboardCache.IsBackground = true;
                 this.maintainNSMDashboardCache.Start();
+                nsmConnection.Close();
 
                 LANDETROLog.LogInfo("GraphicsCacheMgr ctor NSM- Maintenance thread created. Initialization done.");
             }
