@@ -87,12 +87,13 @@ namespace Tests
             Collector().Run();
             Assert.Equal(2, TestData.StoredEvents().Rows.Count);
 
-            TestData.AddAudit(server, 9, 1, Monday10.AddMinutes(2));
+            // A row written in the second of the last one stored comes too.
+            TestData.AddAudit(server, 9, 1, Monday10.AddMinutes(1));
+            TestData.AddAudit(server, 9, 2, Monday10.AddMinutes(2));
             Collector().Run();
 
             DataTable events = TestData.StoredEvents();
-            Assert.Equal(3, events.Rows.Count);
-            Assert.Equal(9L, events.Rows[2]["session id"]);
+            Assert.Equal(new[] { "7/1", "7/2", "9/1", "9/2" }, events.Rows.Cast<DataRow>().Select(r => r["session id"] + "/" + r["entry id"]));
         }
 
         [Fact]

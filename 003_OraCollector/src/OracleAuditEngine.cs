@@ -17,7 +17,7 @@ namespace OraCollector
         protected const int EVT_UNCLASSIFIED = 0;
 
         protected const string SQL_ESM = "SELECT * FROM ORACLE_AUDIT";
-        protected const string SQL_AUDIT_TEMPLATE = "SELECT * FROM DBA_AUDIT_TRAIL WHERE TIMESTAMP > TO_DATE('{0}', 'YYYY-MM-DD HH24:MI:SS')";
+        protected const string SQL_AUDIT_TEMPLATE = "SELECT * FROM DBA_AUDIT_TRAIL WHERE TIMESTAMP >= TO_DATE('{0}', 'YYYY-MM-DD HH24:MI:SS')";
         protected const string SQL_MAINTENANCE_TEMPLATE = "DELETE FROM SYS.AUD$ WHERE TIMESTAMP# < TO_DATE('{0}', 'YYYY-MM-DD HH24:MI:SS')";
         protected const string SQL_MAINTENANCE_TEMPLATE_NTIMESTAMP = "DELETE FROM SYS.AUD$ WHERE NTIMESTAMP# < TO_DATE('{0}', 'YYYY-MM-DD HH24:MI:SS')";
 
@@ -319,12 +319,19 @@ namespace OraCollector
                         }
 
                         DateTime dateTime = (DateTime)_args.Row["TIMESTAMP"];
-                        // The query returns rows strictly after the saved second, but the saved
-                        // record may not come back. Any row newer than the saved time also ends
-                        // the search, so a missing record cannot make the whole result be skipped.
+                        // The query returns rows from the saved second on, but the saved record
+                        // may not come back. Any row newer than the saved time also ends the
+                        // search, so a missing record cannot make the whole result be skipped.
                         if (dateTime > serverSettings.lastTimeStamp)
                         {
                             foundTheLastAuditedRecord = true;
+                        }
+                        else
+                        {
+                            // A row of the saved second is taken only after the saved record; the
+                            // ones before it were handled in an earlier run.
+                            oracleAuditTable.Rows.Remove(_args.Row);
+                            return;
                         }
                     }
                 }
@@ -545,9 +552,9 @@ namespace OraCollector
                     return;
                 }
 
-                // The time has second precision and the comparison is strict, so rows in the same
-                // second as the saved time are not returned again. The resume search in the
-                // RowChanged handler relies on this start point.
+                // The time has second precision and the saved second is read again, so rows
+                // written in it after the last scan are not lost. The resume search in the
+                // RowChanged handler drops the rows up to the saved record.
                 string queryToExecute = string.Format(SQL_AUDIT_TEMPLATE, serverSettings.lastTimeStamp.ToString("yyyy-MM-dd HH:mm:ss"));
 
                 LANDETROLog.LogInfo(@"SQL audit: {0}", queryToExecute);
@@ -625,8 +632,12 @@ namespace OraCollector
             SendToMonitor(String.Format("Start performing maintenance on server {0}", scheduledOrder.order.oracleServer), Monitorop.MonitorData.MessageType.Info);
 
             LANDETROLog.LogInfo(@"Delete events older then {0}", borderDate.ToString("yyyy-MM-dd HH:mm:ss"));
-            // This deletes rows on the server permanently, and it can throw.
-            cmd.ExecuteNonQuery();
+            // This deletes rows on the server permanently, and it can throw; the command is
+            // disposed either way.
+            using (cmd)
+            {
+                cmd.ExecuteNonQuery();
+            }
 
             SendToMonitor(String.Format("Maintenance complete on server {0}", scheduledOrder.order.oracleServer), Monitorop.MonitorData.MessageType.Info);
             LANDETROLog.LogInfo("Maintenance complete");

@@ -71,7 +71,7 @@ namespace System.Data.OracleClient
         }
     }
 
-    public class OracleCommand
+    public class OracleCommand : IDisposable
     {
         private readonly string sql;
         private readonly OracleConnection connection;
@@ -88,6 +88,13 @@ namespace System.Data.OracleClient
             {
                 return cmd.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// Nothing to release: each call above disposes the command it makes.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 
