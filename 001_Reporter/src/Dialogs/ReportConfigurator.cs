@@ -312,9 +312,6 @@ namespace Reporter.Dialogs
             // layout state with the chart type that was loaded. InitChartTab sets the type while
             // the handler may be detached or may run before the position is set.
             cbChartType_SelectedIndexChanged(pitFunctionCombo, EventArgs.Empty);
-
-            // Filling the controls fires their change handlers, so the flag is reset afterwards.
-            HasChanged = false;
         }
 
         #region LoadColumnsView
