@@ -107,7 +107,7 @@ namespace EvtMgrs
 
             // A null connection leaves that cache entry null and starts no thread for it.
             StartMaintainCriticalEvents(criticalEventsConnection);
-            StartMaintainLongonsEvents(logonsConnection);
+            StartMaintainLogonsEvents(logonsConnection);
             StartMaintainServicesEvents(servicesConnection);
             StartMaintainNSMEvents(nsmConnection);
             StartMaintainNetFilteringEvents(netFilteringConnection);
@@ -1293,7 +1293,7 @@ namespace EvtMgrs
             }
         }
 
-        private void StartMaintainLongonsEvents(SqlCeConnection logonsConnection)
+        private void StartMaintainLogonsEvents(SqlCeConnection logonsConnection)
         {
             if (logonsConnection != null)
             {

@@ -621,12 +621,12 @@ namespace OraCollector
             // The cutoff is a sliding window. With an interval of 30 days, a run at noon deletes
             // records older than noon thirty days earlier.
             DateTime borderDate = DateTime.Now.AddDays( -(scheduledOrder.maintenanceIntervalInDays) );
-            string deleteQuerry = string.Format(_template, borderDate.ToString("yyyy-MM-dd HH:mm:ss"));
+            string deleteQuery = string.Format(_template, borderDate.ToString("yyyy-MM-dd HH:mm:ss"));
 
-            LANDETROLog.LogInfo(@"Delete querie to be executed is: {0}", deleteQuerry);
+            LANDETROLog.LogInfo(@"Delete querie to be executed is: {0}", deleteQuery);
 
             // prepare the exec
-            OracleCommand cmd = new OracleCommand(deleteQuerry, connection);
+            OracleCommand cmd = new OracleCommand(deleteQuery, connection);
 
             LANDETROLog.LogInfo("Start performing maintenance..");
             SendToMonitor(String.Format("Start performing maintenance on server {0}", scheduledOrder.order.oracleServer), Monitorop.MonitorData.MessageType.Info);

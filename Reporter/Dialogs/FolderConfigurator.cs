@@ -242,7 +242,7 @@ namespace Reporter.Dialogs
         }
         #region WindowsControlsEvent
 
-        private void DialogQueryBuilder_Load(object sender, System.EventArgs e)
+        private void FolderConfigurator_Load(object sender, System.EventArgs e)
         {
             this.ActiveControl = this.edName;
             // This aligns the schedule controls' enabled state with the checkbox once the form is
@@ -525,7 +525,7 @@ namespace Reporter.Dialogs
             this.ShowIcon = false;
             this.SaveData += new CommonUtils.PropertyPage.PropertyPageBase.SaveDataDelegate(this.FolderConfigurator_SaveData);
             this.ValidateData += new CommonUtils.PropertyPage.PropertyPageBase.ValidateDataDelegate(this.FolderConfigurator_ValidateData);
-            this.Load += new System.EventHandler(this.DialogQueryBuilder_Load);
+            this.Load += new System.EventHandler(this.FolderConfigurator_Load);
             this.tabProperties.ResumeLayout(false);
             this.tabPageGeneral.ResumeLayout(false);
             this.tabPageGeneral.PerformLayout();

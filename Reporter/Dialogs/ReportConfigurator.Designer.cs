@@ -751,7 +751,7 @@ namespace Reporter.Dialogs {
             this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
             this.SaveData += new CommonUtils.PropertyPage.PropertyPageBase.SaveDataDelegate(this.ReportConfigurator_SaveData);
             this.ValidateData += new CommonUtils.PropertyPage.PropertyPageBase.ValidateDataDelegate(this.ReportConfigurator_ValidateData);
-            this.Load += new System.EventHandler(this.DialogQueryBuilder_Load);
+            this.Load += new System.EventHandler(this.ReportConfigurator_Load);
             this.Controls.SetChildIndex(this.Cancel, 0);
             this.Controls.SetChildIndex(this.OK, 0);
             this.Controls.SetChildIndex(this.btnApply, 0);

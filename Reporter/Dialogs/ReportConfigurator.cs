@@ -713,7 +713,7 @@ namespace Reporter.Dialogs
 
         #region EventHandlers
 
-        private void DialogQueryBuilder_Load(object sender, System.EventArgs e)
+        private void ReportConfigurator_Load(object sender, System.EventArgs e)
         {
             try {
                 ActiveControl = edName;
