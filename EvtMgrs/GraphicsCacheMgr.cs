@@ -425,7 +425,7 @@ namespace EvtMgrs
 
                         // Any state text starting with "R", in any case, counts as a start. Every
                         // other state counts as a stop.
-                        if (state.ToUpperInvariant().StartsWith(("R")))
+                        if (state.ToUpperInvariant().StartsWith("R"))
                             eventType = SERVICE_STARTED; // we have a start event
                         else
                             eventType = SERVICE_STOPPED; // active entries
@@ -515,8 +515,7 @@ namespace EvtMgrs
                     // just get from cache
                     if (cacheComputerGroupInfo.ContainsKey(_computer.ToUpperInvariant()))
                     {
-                        string group = (string) cacheComputerGroupInfo[_computer.ToUpperInvariant()];
-                        return group;
+                        return (string) cacheComputerGroupInfo[_computer.ToUpperInvariant()];
                     }
 
                     // get the computer first from CRMI - in case we didn't manage to retrieve the 

@@ -520,10 +520,10 @@ namespace OraCollector
                     // different days compare by hour, minute and second alone.
                     dbRow.SetValue("time", DLibCommon.ByteConverter.ToByteArray(new DateTime(1980, 1, 1, dt.Hour, dt.Minute, dt.Second)));
                     dbRow.SetValue("monitored machine", DLibCommon.ByteConverter.ToByteArray(order.oracleServer));
-                    dbRow.SetValue("importance", DLibCommon.ByteConverter.ToByteArray((int)0));
+                    dbRow.SetValue("importance", DLibCommon.ByteConverter.ToByteArray(EVT_UNCLASSIFIED));
                     // DayOfWeek counts Sunday as 0. Adding 6 modulo 7 turns this into a
                     // Monday-first index: Monday (1) becomes 0 and Sunday (0) becomes 6.
-                    dbRow.SetValue("in work hours", DLibCommon.ByteConverter.ToByteArray((int)(workEncoder[((int)dt.DayOfWeek + 6) % 7, dt.Hour] ? 1 : 0)));
+                    dbRow.SetValue("in work hours", DLibCommon.ByteConverter.ToByteArray(workEncoder[((int)dt.DayOfWeek + 6) % 7, dt.Hour] ? 1 : 0));
                 }
 
                 LANDETROLog.LogInfo("Saved {0} rows into esm rowset, rows to process: {1}", oracleAuditTable.Rows.Count, esmRecordSet.Count);

@@ -114,11 +114,10 @@ namespace Reporter.Dialogs
         /// </summary>
         public void InitReport(Filtering.Filter filter, ColumnsMap map)
         {
-            var flines = filter.Lines;
             CurrentReport.Restrictions.Clear();
             CurrentReport.Columns.Clear();
             CurrentReport.Name = filter.Name;
-            foreach (var fline in flines)
+            foreach (var fline in filter.Lines)
             {
                 CurrentReport.Restrictions.Add(fline.Clone());
             }
@@ -755,7 +754,7 @@ namespace Reporter.Dialogs
                 if (string.IsNullOrEmpty(e.Label.Trim())) {
                     MsgBox.Show(this, Properties.Resources.MustEnterColumnName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     e.CancelEdit = true;
-                    return; // need to escape antother edit
+                    return; // need to escape another edit
                 }
                 ReportColumn chColumn = (ReportColumn) lvColumns.Items[e.Item].Tag;
                 chColumn = columnsList[columnsList.IndexOf(chColumn)];
